@@ -8,9 +8,9 @@ namespace IxvoVel
 	{
 
 		/// <summary>
-		/// The base URI.
+		/// The base URI, or the address in the environment variable IXVOVEL_BASE_URI when it is set.
 		/// </summary>
-		public static string BaseUri = "http://api.quizservice.example/";
+		public static string BaseUri = System.Environment.GetEnvironmentVariable("IXVOVEL_BASE_URI") ?? "http://api.quizservice.example/";
 
 		/// <summary>
 		/// The minimum width for tablets

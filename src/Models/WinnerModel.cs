@@ -2,7 +2,8 @@ namespace IxvoVel.Models
 {
     /// <summary>
     /// Ranking entry. GameResults is decimal while Score and Position are strings, and the hero
-    /// image appears as both int and string.
+    /// image appears as both int and string. LabelPosition, Image and BgColor are set on the device
+    /// for the scoreboard row.
     /// </summary>
     public class WinnerModel
     {
@@ -17,5 +18,9 @@ namespace IxvoVel.Models
         public string Position { get; set; }
         public string HeroImage { get; set; }
         public string Score { get; set; }
+
+        public string LabelPosition { get; set; }
+        public string Image { get; set; }
+        public string BgColor { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using IxvoVel.Exceptions;
 using Xamarin.Forms;
 
 namespace IxvoVel.ViewModels

@@ -1,6 +1,5 @@
 using IxvoVel.Models;
 using IxvoVel.Resx;
-using IxvoVel.Services;
 using IxvoVel.Views.News;
 using IxvoVel.Views.Survey;
 using IxvoVel.Views.User;

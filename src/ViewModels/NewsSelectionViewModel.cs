@@ -1,7 +1,6 @@
 using IxvoVel.Helpers;
 using IxvoVel.Models;
 using IxvoVel.Resx;
-using IxvoVel.Services;
 using IxvoVel.Views.News;
 using System;
 using System.Collections.Generic;

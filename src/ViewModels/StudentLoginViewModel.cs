@@ -1,8 +1,5 @@
-using IxvoVel.Exceptions;
 using IxvoVel.Models;
 using IxvoVel.Resx;
-using IxvoVel.Services;
-using IxvoVel.Services.API;
 using IxvoVel.Views;
 using IxvoVel.Views.User;
 using System;

@@ -1,7 +1,6 @@
 using IxvoVel.Helpers;
 using IxvoVel.Models;
 using IxvoVel.Resx;
-using IxvoVel.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

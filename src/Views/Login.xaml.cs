@@ -16,7 +16,6 @@ using Plugin.AzurePushNotifications;
 using Plugin.DeviceInfo;
 using Plugin.Connectivity;
 using IxvoVel.Resx;
-using IxvoVel.Command;
 
 
 

@@ -214,7 +214,7 @@ namespace IxvoVel.Views.Game
                 lstPrizes.WidthRequest = Constants.tabletWidth;
 
 
-            var sl = new StackLayout
+            var slList = new StackLayout
             {
                 HorizontalOptions = LayoutOptions.Center,
                 Padding = new Thickness(4, 2),
@@ -239,7 +239,7 @@ namespace IxvoVel.Views.Game
 
             // Starts hidden. It is revealed only after the delay at the end of OnAppearing.
             StackLayout slOuter = new StackLayout { Spacing = 10, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand, IsVisible = false };
-            slOuter.Children.Add(sl);
+            slOuter.Children.Add(slList);
 
             layout.Children.Add(slOuter,
                 Constraint.Constant(0),

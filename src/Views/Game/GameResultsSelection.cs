@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using IxvoVel.Enums;
 using IxvoVel.Helpers;
 using IxvoVel.ViewModels;
 using IxvoVel.Renders;
 using Xamarin.Forms;
 using IxvoVel.Models;
-using IxvoVel.Managers;
 using System.Runtime.CompilerServices;
 
 namespace IxvoVel.Views.Game

@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using IxvoVel.Helpers;
 using Plugin.AzurePushNotifications;
 using Xamarin.Forms.PlatformConfiguration;
-using IxvoVel.Services.ExternalSystem;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace IxvoVel.Views.Master
 	{

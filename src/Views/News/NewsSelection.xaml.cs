@@ -1,7 +1,6 @@
 using IxvoVel.Models;
 using IxvoVel.Resx;
 using IxvoVel.ViewModels;
-using IxvoVel.Views.Navigation;
 using Plugin.Connectivity;
 using System;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using IxvoVel.Helpers;
 using IxvoVel.Models;
-using IxvoVel.Services;
 
 using Plugin.Connectivity;
 using System;
