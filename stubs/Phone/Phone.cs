@@ -128,11 +128,17 @@ namespace IxvoVel.Phone
         }
 
         /// <summary>
-        /// The back button: the page on top handles it (a navigation page pops, an open menu
-        /// closes); a modal page that does not is closed.
+        /// The back button: an open side menu closes, as the phone's drawer does; else the page
+        /// on top handles it (a navigation page pops); a modal page that does not is closed.
         /// </summary>
         string Back()
         {
+            var flyout = Chain().OfType<FlyoutPage>().LastOrDefault();
+            if (flyout != null && flyout.IsPresented)
+            {
+                flyout.IsPresented = false;
+                return null;
+            }
             var modal = navigation.ModalStack.LastOrDefault();
             if ((modal ?? Application.Current.MainPage).SendBackButtonPressed())
                 return null;
