@@ -563,6 +563,7 @@ namespace IxvoVel.Views
 
             // Load new Viewmodel
             loginPageViewModel = new LoginViewModel();
+            await loginPageViewModel.LoadRegistration();
             BindingContext = loginPageViewModel;
 
             activity.IsRunning = false;

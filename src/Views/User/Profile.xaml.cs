@@ -374,10 +374,11 @@ namespace IxvoVel.Views.User
             profileViewModel.LoadProfile();
             this.BindingContext = profileViewModel;
 
-            // Expects the main page to be a MasterDetailPage. The side menu gets a new view model
-            // so its texts also follow the new language.
+            // Expects this page to be the root of the navigation page that a MasterDetailPage shows
+            // as its detail. The side menu gets a new view model so its texts also follow the new
+            // language.
             MasterViewModel master = new MasterViewModel();
-            (Application.Current.MainPage as MasterDetailPage).Master.BindingContext = master;
+            ((Parent as NavigationPage).Parent as MasterDetailPage).Master.BindingContext = master;
 
             activity.IsRunning = false;
             activity.IsVisible = false;
