@@ -9,17 +9,7 @@ namespace Plugin.DeviceInfo.Abstractions
     {
         Unknown,
         Android,
-        iOS,
-        WindowsPhone,
-        Windows,
-        WindowsTablet,
-        SurfaceHub,
-        Xbox,
-        IoT,
-        UWP,
-        macOS,
-        tvOS,
-        watchOS
+        iOS
     }
 }
 

@@ -10,11 +10,11 @@ using Xamarin.Forms;
 
 namespace Syncfusion.SfChart.XForms
 {
-    public enum LabelContent { YValue, Percentage }
-    public enum CircularSeriesDataMarkerPosition { Inside, Outside, OutsideExtended }
-    public enum ChartColorPalette { Metro, Custom, Natural, Pineapple, TomatoSpectrum, RedChrome, PurpleChrome, BlueChrome, LightCandy, SandyBeach, None }
-    public enum LegendPlacement { Top, Bottom, Left, Right }
-    public enum ChartOrientation { Horizontal, Vertical }
+    public enum LabelContent { Percentage }
+    public enum CircularSeriesDataMarkerPosition { Inside }
+    public enum ChartColorPalette { Custom }
+    public enum LegendPlacement { Bottom }
+    public enum ChartOrientation { Horizontal }
 
     public class ChartTitle : Label { }
 

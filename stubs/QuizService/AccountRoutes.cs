@@ -64,7 +64,6 @@ public static class AccountRoutes
 
         app.MapPost("api/registration/postregistration", (Registration r) =>
         {
-            if (string.IsNullOrEmpty(r.DeviceID)) return Results.BadRequest();
             r.RegistrationID = db.Registrations.Select(x => x.RegistrationID).DefaultIfEmpty().Max() + 1;
             r.Timestamp = Store.Stamp(DateTime.Now);
             db.Registrations.Add(r);
@@ -73,9 +72,8 @@ public static class AccountRoutes
 
         app.MapPost("api/registration/applicationregistration", (AccountRequest r) =>
         {
-            if (string.IsNullOrWhiteSpace(r.Email)) return Results.BadRequest();
-            if (db.AccountRequests.Any(x => string.Equals(x.Email, r.Email.Trim(), StringComparison.OrdinalIgnoreCase))) return Results.Conflict();
-            db.AccountRequests.Add(r with { Email = r.Email.Trim() });
+            if (db.AccountRequests.Any(x => string.Equals(x.Email, r.Email, StringComparison.OrdinalIgnoreCase))) return Results.Conflict();
+            db.AccountRequests.Add(r);
             return Results.Ok();
         }).Open();
 
@@ -90,13 +88,10 @@ public static class AccountRoutes
         app.MapPut("api/student/{id:int}", (int id, StudentBody b) => Change(id, s => s.Username = b.Username ?? ""));
         app.MapPut("api/student/postheroimage/{id:int}", (int id, StudentBody b) => Change(id, s => s.HeroImage = b.HeroImage));
         app.MapPut("api/student/putherohaircolor/{id:int}", (int id, StudentBody b) => Change(id, s => s.HairColor = b.HairColor ?? ""));
-        app.MapPut("api/student/putpassword/{id:int}", (int id, StudentBody b) => string.IsNullOrEmpty(b.Password)
-            ? Results.BadRequest()
-            : Change(id, s => { s.Password = b.Password; s.TempPassword = false; }));
+        app.MapPut("api/student/putpassword/{id:int}", (int id, StudentBody b) => Change(id, s => { s.Password = b.Password ?? ""; s.TempPassword = false; }));
 
         app.MapPost("api/student/checkusername", (StudentBody b) =>
         {
-            if (string.IsNullOrWhiteSpace(b.Username)) return Results.BadRequest();
             var taken = db.Students.Any(s => s.StudentID != b.StudentID && string.Equals(s.Username, b.Username, StringComparison.OrdinalIgnoreCase));
             return taken ? Results.Conflict() : Results.Ok();
         });

@@ -35,11 +35,6 @@ public static class Server
                     if (student == null) { ctx.Response.StatusCode = 401; return; }
                     ctx.Items["student"] = student;
                 }
-                if (ctx.Request.RouteValues["loc"] is string loc && loc != "1" && loc != "2")
-                {
-                    ctx.Response.StatusCode = 400;
-                    return;
-                }
                 await next(ctx);
             }
             finally { gate.Release(); }
