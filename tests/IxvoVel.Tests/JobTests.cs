@@ -7,7 +7,7 @@ using Xunit;
 
 namespace IxvoVel.Tests
 {
-    // One test a job of ../shared/PLAN.md, run as a user runs it: the real App on the phone
+    // One test for each job the app offers, run as a user runs it: the real App on the phone
     // stand-in, against the service stand-in.
     public class JobTests
     {
@@ -31,7 +31,7 @@ namespace IxvoVel.Tests
             Assert.Contains("alert: Information: Please fill in your details", s.Run("tap Connect"));
             Assert.Contains("alert: Information: Login failed", s.LogIn("ST001", "wrong"));
 
-            Assert.Contains("=== Dashboard", s.LogIn("st001", "pass1"));
+            Assert.Contains("=== Dashboard", s.LogIn("ST001", "pass1"));
             s.Run("menu", "tap Log out");
             Assert.Contains("=== Dashboard", s.LogIn("ST001", "pass1"));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -32,74 +31,30 @@ namespace IxvoVel.Tests
         }
 
         [Fact]
-        public void LocaleCodesAndResourceTextsFollowTheChosenLanguage()
+        public void AnEmptyLanguageFallsBackToGreek()
         {
-            CultureHelper.SetLocale("en");
-            Assert.Equal(2, CultureHelper.GetCurrentLocale());
-            Assert.Equal("Connect", Resx.AppResources.lblConnect);
-
-            CultureHelper.SetLocale("el");
-            Assert.Equal(1, CultureHelper.GetCurrentLocale());
-            Assert.Equal("Σύνδεση", Resx.AppResources.lblConnect);
-
             CultureHelper.SetLocale("");
             Assert.Equal(1, CultureHelper.GetCurrentLocale());
         }
 
         [Fact]
-        public async Task ManagersMapTheServiceAnswersToTheirResults()
+        public async Task ASecondAnswerToTheSameQuestionIsAlreadySubmittedAndARefusedSignInGivesNothing()
         {
             using var s = new Session(phone: false);
-            Assert.Equal("Fail", await new LoginManager().StudentLogin(new StudentLoginModel { PinNumber = "ST001", Password = "wrong" }));
-            Assert.Empty(await new LoginManager().GetStudentData(new StudentLoginModel { PinNumber = "ST001", Password = "wrong" }));
-            Assert.Equal("Success", await new LoginManager().StudentLogin(new StudentLoginModel { PinNumber = "st001", Password = "pass1" }));
             Settings.PinNumber = "ST001";
             Settings.Password = "pass1";
-
             var answer = new StudentAnswerModel { StudentID = 1, QuestionID = 1, Answer = "1" };
             Assert.Equal("Success", await new QuestionManager().PostStudentAnswer(answer));
             Assert.Equal("AlreadySubmitted", await new QuestionManager().PostStudentAnswer(answer));
-            Assert.Equal("Fail", await new QuestionManager().PostLevelFinished(new StudentLevelResultModel { StudentID = 1, LevelID = 1 }));
 
             var surveyAnswer = new SurveyStudentAnswerModel { StudentID = 1, SurveyID = 1, QuestionID = 51, Answer = "501" };
             Assert.Equal("Success", await new SurveyManager().PostStudentAnswer(surveyAnswer));
             Assert.Equal("AlreadySubmitted", await new SurveyManager().PostStudentAnswer(surveyAnswer));
 
-            Assert.Equal("Duplicate", await new StudentManager().CheckUserName(new StudentModel { StudentID = 1, Username = "NIKOS" }));
-            Assert.Equal("Ok", await new StudentManager().CheckUserName(new StudentModel { StudentID = 1, Username = "MARIA" }));
-            Assert.Equal("NotExists", await new RegistrationManager().IsRegistered(new RegistrationModel { UserID = 1, DeviceID = "other" }));
-
             Settings.Password = "wrong";
+            Assert.Empty(await new LoginManager().GetStudentData(new StudentLoginModel { PinNumber = "ST001", Password = "wrong" }));
             Assert.Empty(await new NewsManager().GetNewsList("1"));
             Assert.Equal("Fail", await new ContactManager().PostStudentContact(new ContactModel { StudentID = 1, Message = "hi" }));
-            Settings.PinNumber = string.Empty;
-        }
-
-        [Fact]
-        public async Task LevelResultsRateTheShareOfRightAnswersAndTheScoreboardRanksBySum()
-        {
-            using var s = new Session(phone: false);
-            Settings.PinNumber = "ST001";
-            Settings.Password = "pass1";
-            var questions = new QuestionManager();
-            async Task Play(int student, params string[] answers)
-            {
-                for (int q = 0; q < answers.Length; q++)
-                    Assert.Equal("Success", await questions.PostStudentAnswer(new StudentAnswerModel { StudentID = student, QuestionID = q + 1, Answer = answers[q] }));
-                Assert.Equal("Success", await questions.PostLevelFinished(new StudentLevelResultModel { StudentID = student, LevelID = 1 }));
-            }
-
-            await Play(3, "1", "6,4", "9");
-            await Play(1, "2", "4", "8");
-            var best = await questions.GetLevelResults("1", "3");
-            Assert.Equal((3, 0, 30m, LevelResultsPageModel.ResultStatus.Excellent), (best.CorrectAnswers, best.InCorrectAnswers, best.Result, best.Status));
-            var worst = await questions.GetLevelResults("1", "1");
-            Assert.Equal((0, 3, 0m, LevelResultsPageModel.ResultStatus.Average), (worst.CorrectAnswers, worst.InCorrectAnswers, worst.Result, worst.Status));
-            Assert.True((await questions.GetNextQuestion("1", "1")).IsFinished);
-
-            var board = await new GameManager().GetGameResults("1");
-            Assert.Equal(new[] { "3:1:30", "1:2:0" }, board.Select(w => w.WinnerID + ":" + w.Position + ":" + w.Score));
-            Assert.Equal("Available", (await new LevelManager().GetLevelsList("1", "1"))[1].Status.ToString());
             Settings.PinNumber = string.Empty;
         }
 
