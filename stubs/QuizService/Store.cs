@@ -67,6 +67,7 @@ public class Answer
     public int AnswerID { get; set; }
     public Text Text { get; set; } = new();
     public bool IsCorrect { get; set; }
+    public string Image { get; set; } = "";
 }
 
 /// <summary>A game or survey question. For a survey, ExerciseID is its SurveyExerciseID.</summary>

@@ -50,7 +50,7 @@ public static class SurveyRoutes
             db.Surveys.SelectMany(s => s.Questions).FirstOrDefault(q => q.QuestionID == questionID && q.ExerciseType == exerciseType) is { } question
                 ? Results.Ok(question.Answers.Select(a => new
                 {
-                    question.QuestionID, question.ExerciseType, a.AnswerID, Answer = a.Text.In(loc), Image = "", IsSelected = false, HasImage = false,
+                    question.QuestionID, question.ExerciseType, a.AnswerID, Answer = a.Text.In(loc), a.Image, IsSelected = false, HasImage = a.Image != "",
                 }).ToList())
                 : Results.NotFound());
 

@@ -151,7 +151,9 @@ namespace IxvoVel.Tests
             Assert.Contains("This survey has ended", list);
             Assert.Contains("Not open yet", list);
 
-            Assert.Contains("How do you come to school?", s.Run("tap 1 Start survey"));
+            var first = s.Run("tap 1 Start survey");
+            Assert.Contains("How do you come to school?", first);
+            Assert.Contains("row 1: On foot" + NL + "row 2: image: " + s.Address + "Images/Survey/bus.png | By bus" + NL + "row 3: By car" + NL, first);
             Assert.Contains("1/2", s.Screen);
             Assert.Contains("alert: Information: Please choose an answer", s.Run("tap submitButton.png"));
             var second = s.Run("tap 2", "tap submitButton.png");
