@@ -1,5 +1,5 @@
 // Stand-in for the Plugin.AzurePushNotifications package: no push service is reached. A
-// registration is only recorded, with the tags it was made for.
+// registration is only accepted.
 namespace Plugin.AzurePushNotifications
 {
     public static class PushNotificationCredentials
@@ -12,11 +12,8 @@ namespace Plugin.AzurePushNotifications
 
     public class AzurePushNotifications
     {
-        public string[] RegisteredTags { get; private set; }
-
         public void RegisterForAzurePushNotification()
         {
-            RegisteredTags = PushNotificationCredentials.Tags;
         }
     }
 
