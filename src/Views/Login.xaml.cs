@@ -364,7 +364,6 @@ namespace IxvoVel.Views
                                     else
                                     {
                                         App.Current.MainPage = new Master.MainPage();
-                                        await Navigation.PushModalAsync(new Master.MainPage());
                                     }
                                     
 

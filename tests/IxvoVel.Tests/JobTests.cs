@@ -83,6 +83,7 @@ namespace IxvoVel.Tests
             Assert.Contains("=== HeroPersonalization", s.Run("tap boy.png", "tap Save"));
             Assert.Contains("alert: Information: Please choose a hair colour", s.Run("tap Save"));
             Assert.Contains("=== Dashboard", s.Run("tap #E5C100", "tap Save"));
+            Assert.Contains("back: nothing to go back to", s.Run("back"));
 
             Assert.Equal(new[] { "GIORGO", "1", "#E5C100", "False" }, new[] { Settings.UserName, Settings.HeroImage, Settings.HairColor, Settings.TempPassword.ToString() });
             var profile = s.Call(HttpMethod.Get, "api/student/profile/culture/student/2/2", "", "ST002", "secret2");

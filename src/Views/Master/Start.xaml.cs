@@ -75,7 +75,6 @@ namespace IxvoVel.Views.Master
 						if (vm.Logout())
 						{
 							Application.Current.MainPage = new Login();
-							await this.Navigation.PushModalAsync(new Login());
 						}
 						else
 						{
@@ -103,27 +102,22 @@ namespace IxvoVel.Views.Master
 							else if (Settings.TempPassword)
 							{
 								Application.Current.MainPage = new User.ChangePassword();
-								await this.Navigation.PushModalAsync(new User.ChangePassword());
 							}
 							else if (Settings.UserName == string.Empty)
 							{
 								Application.Current.MainPage = new User.UserNameSelection();
-								await this.Navigation.PushModalAsync(new User.UserNameSelection());
 							}
 							else if (int.Parse(Settings.HeroImage) == 0)
 							{
 								Application.Current.MainPage = new User.HeroSelection();
-								await this.Navigation.PushModalAsync(new User.HeroSelection());
 							}
 							else if (Settings.HairColor == string.Empty)
 							{
 								Application.Current.MainPage = new User.HeroPersonalization();
-								await this.Navigation.PushModalAsync(new User.HeroPersonalization());
 							}
 							else
 							{
 								Application.Current.MainPage = new Master.MainPage();
-								await this.Navigation.PushModalAsync(new Master.MainPage());
 							}
 						}
 						break;

@@ -490,7 +490,6 @@ namespace IxvoVel.Views.Survey
 							{
 								//NAVIGATE TO SURVEY PAGE
 								Application.Current.MainPage = new Views.Master.MainSurvey();
-								await this.Navigation.PushModalAsync(new Views.Master.MainSurvey());
 							}							
 						}
 						else

@@ -182,7 +182,6 @@ namespace IxvoVel.Views.User
 						else 
 						{
 							Application.Current.MainPage = new MainPage ();
-							await Navigation.PushModalAsync (new MainPage ());
 						}
 
 					} else {

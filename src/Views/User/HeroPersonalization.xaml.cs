@@ -281,7 +281,6 @@ namespace IxvoVel.Views.User
                             else
                             {
                                 Application.Current.MainPage = new Master.MainPage();
-                                await this.Navigation.PushModalAsync(new Master.MainPage());
                             }
                             break;
 

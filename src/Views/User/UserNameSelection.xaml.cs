@@ -255,7 +255,6 @@ namespace IxvoVel.Views.User
 							else {
 								//Navigate to Main page
 								Application.Current.MainPage = new MainPage();
-								await Navigation.PushModalAsync(new MainPage());
 							}
 							break;
 
