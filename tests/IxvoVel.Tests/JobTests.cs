@@ -213,6 +213,13 @@ namespace IxvoVel.Tests
 
             Assert.Contains("row 1: Earth | image: level_completed.png" + NL + "row 2: Moon | image: level_available.png", s.Run("tap Return"));
             Assert.Contains("=== LevelResults", s.Run("tap 1"));
+
+            // The first Moon question answered on another device meanwhile: the next one follows.
+            Assert.Contains("1/2", s.Run("tap Return", "tap 2"));
+            s.Call(HttpMethod.Post, "api/GameNextQuestion", "{\"StudentID\":1,\"LevelID\":2,\"QuestionID\":4,\"Answer\":\"11\"}", "ST001", "pass1");
+            Assert.Contains("alert: Information: Already submitted", s.Run("tap 1", "tap submitButton.png"));
+            Assert.Contains("2/2", s.Screen);
+            Assert.Contains("=== LevelSelection", s.Run("switch 1 on", "tap submitButton.png", "tap Return"));
         }
 
         [Fact]

@@ -76,9 +76,14 @@ namespace IxvoVel.Views.Game
                     resultsPage.BindingContext = resultsPageModel;
                     await this.Navigation.PushAsync(resultsPage);
                     this.Navigation.RemovePage(this);
+                    return;
                 }
             }
             
+            // Built once: on a later appearance, as after the no-network page, the chosen
+            // answers stay on screen.
+            if (Content != null)
+                return;
             this.answers = await App.questionManager.GetNextQuestionAnswers(question.ExerciseType, question.QuestionID);
             // Used in the explanation text; for example, 4 answers puts "4" between the two
             // resource parts.
@@ -327,6 +332,7 @@ namespace IxvoVel.Views.Game
             else {
                 if (question.ExerciseType == 2)
                 {
+                    studentAnswer = string.Empty;
                     IList<string> answerIDList = new List<string>();
                     foreach (var answer in answers)
                     {
@@ -338,8 +344,7 @@ namespace IxvoVel.Views.Game
                     if (answerIDList.Count > 0)
                     {
                         // Joins the IDs with commas, for example 3, 7 and 12 become "3,7,12". If
-                        // no switch is on, studentAnswer keeps its earlier value, which stays
-                        // empty for multiple choice.
+                        // no switch is on, studentAnswer stays empty.
                         studentAnswer = answerIDList.Aggregate((a, x) => a + "," + x).Trim();
                     }
                 }
@@ -421,15 +426,15 @@ namespace IxvoVel.Views.Game
 
                         await DisplayAlert(Resx.AppResources.lblInformation, "Already submitted", "OK");
 
-                        // Here the next question is shown modally, and this page stays on the
-                        // navigation stack.
+                        // The next question replaces this page, as after a new answer.
                         var questionPage = new Question();
 
                         var questionPageModel = new CurrentQuestionModel();
                         questionPageModel = await App.questionManager.GetNextQuestion(question.LevelID.ToString(), Helpers.Settings.StudentID);
 
                         questionPage.BindingContext = questionPageModel;
-                        await this.Navigation.PushModalAsync(questionPage);
+                        await this.Navigation.PushAsync(questionPage);
+                        this.Navigation.RemovePage(this);
 
                     }
                     else {
