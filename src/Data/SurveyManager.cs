@@ -83,14 +83,12 @@ namespace IxvoVel.Data
                 if (response.IsSuccessStatusCode)
                 {
                     var content = await response.Content.ReadAsStringAsync();
-                    Answers = JsonConvert.DeserializeObject<List<SurveyQuestionAnswersModel>>(content);
+                    Answers = JsonConvert.DeserializeObject<List<SurveyQuestionAnswersModel>>(content) ?? Answers;
                 }
             }
             catch (Exception)
             {
             }
-            // If the body was JSON null, Answers is null here and this loop throws
-            // NullReferenceException.
             foreach (SurveyQuestionAnswersModel model in Answers)
             {
                 // Image is rewritten in place: a relative name becomes a full URL, e.g. BaseUri +

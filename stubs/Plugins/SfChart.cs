@@ -79,6 +79,13 @@ namespace Syncfusion.SfChart.XForms
             Content = lines;
             Series.CollectionChanged += (sender, e) =>
             {
+                // Clear takes every point off, leaving the title.
+                if (e.NewItems == null)
+                {
+                    while (lines.Children.Count > 1)
+                        lines.Children.RemoveAt(1);
+                    return;
+                }
                 foreach (DoughnutSeries series in e.NewItems)
                     foreach (var text in series.PointTexts())
                         lines.Children.Add(new Label { Text = text });

@@ -179,6 +179,11 @@ namespace IxvoVel.Tests
 
             var chart = s.Run("tap 3 View results");
             Assert.Contains("Total answers: 2" + NL + "Spring: 0 (0%)" + NL + "Summer: 1 (50%)" + NL + "Autumn: 0 (0%)" + NL + "Winter: 1 (50%)", chart);
+
+            // The password changed on another device: the statistics come back empty.
+            s.Run("back");
+            s.Call(HttpMethod.Put, "api/student/putpassword/1", "{\"StudentID\":1,\"Password\":\"other\"}", "ST001", "pass1");
+            Assert.Contains("=== SurveyStatistics: Survey statistics ===" + NL + "Total answers: 0" + NL, s.Run("tap 3 View results"));
         }
 
         [Fact]

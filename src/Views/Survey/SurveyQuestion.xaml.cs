@@ -71,6 +71,7 @@ namespace IxvoVel.Views.Survey
 			{
 				await this.Navigation.PushModalAsync(new Master.MainSurvey());
 				this.Navigation.RemovePage(this);
+				return;
 			}
 			#endregion
 
@@ -323,8 +324,8 @@ namespace IxvoVel.Views.Survey
 			Grid gridBottomBar = new Grid() { ColumnSpacing = 8 };
 			gridBottomBar.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 			gridBottomBar.ColumnDefinitions = new ColumnDefinitionCollection { new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) } };
-			gridBottomBar.ColumnDefinitions = new ColumnDefinitionCollection { new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) } };
-			gridBottomBar.ColumnDefinitions = new ColumnDefinitionCollection { new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) } };
+			gridBottomBar.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+			gridBottomBar.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
 		
 			gridBottomBar.Children.Add(stackLayoutHeroExp, 0, 0);
 			gridBottomBar.Children.Add(lblProgress, 1, 0);
@@ -431,6 +432,7 @@ namespace IxvoVel.Views.Survey
 			{
 				if (question.ExerciseType == 2) 
 				{
+					studentAnswer = string.Empty;
 					IList<string> selectedItems = new List<string>();
 
 					foreach (SurveyQuestionAnswersModel answer in answers)

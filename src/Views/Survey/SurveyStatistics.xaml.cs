@@ -61,12 +61,13 @@ namespace IxvoVel.Views.Survey
 			doughnutSeries.ColorModel.Palette = ChartColorPalette.Custom; 
 			doughnutSeries.ColorModel.CustomBrushes = ColorPalette; 
 
+			chart.Series.Clear();
 			chart.Series.Add(doughnutSeries);
 			chart.BackgroundColor = Xamarin.Forms.Color.FromHex("#BECFDB");
 
 			// The total is read from the first item only, so every item is expected to carry the
-			// same TotalAnswers.
-			chart.Title.Text = AppResources.lblTotalAnswers + ": " + data.FirstOrDefault().TotalAnswers.ToString();
+			// same TotalAnswers; an empty list shows 0.
+			chart.Title.Text = AppResources.lblTotalAnswers + ": " + (data.FirstOrDefault()?.TotalAnswers ?? 0).ToString();
 			chart.HorizontalOptions = Xamarin.Forms.LayoutOptions.CenterAndExpand;
 			chart.VerticalOptions = Xamarin.Forms.LayoutOptions.StartAndExpand;
 
