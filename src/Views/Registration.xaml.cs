@@ -142,7 +142,7 @@ namespace IxvoVel.Views
 			}
 			else 
 			{
-				var emailRegex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+				var emailRegex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
 				if (!emailRegex.IsMatch(email))
 				{
 					await DisplayAlert (AppResources.lblInformation, AppResources.lblWrongEmail, "OK");

@@ -62,9 +62,9 @@ namespace IxvoVel.Tests
             Assert.Contains("alert: Information: Please fill in your details", s.Run("tap Send request"));
             Assert.Contains("alert: Information: This e-mail is not valid", s.Run("type 1 kid@school", "tap Send request"));
 
-            Assert.Contains("alert: Information: Your request has been sent", s.Run("type 1 kid@school.gr", "tap Send request"));
+            Assert.Contains("alert: Information: Your request has been sent", s.Run("type 1 kid@school.info", "tap Send request"));
             Assert.Contains("=== Login", s.Screen);
-            Assert.Contains("alert: Information: Conflict", s.Run("tap Request an account", "type 1 KID@school.gr", "tap Send request"));
+            Assert.Contains("alert: Information: Conflict", s.Run("tap Request an account", "type 1 KID@school.info", "tap Send request"));
             Assert.Contains("=== Login", s.Run("tap Cancel"));
         }
 
