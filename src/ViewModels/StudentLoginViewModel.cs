@@ -100,6 +100,7 @@ namespace IxvoVel.ViewModels
                 Helpers.Settings.HairColor = string.Empty;
                 Helpers.Settings.IsLogged = false;
                 Helpers.Settings.IsRegistered = false;
+                Helpers.Settings.TempPassword = false;
 
                 isLogged = true;
             }

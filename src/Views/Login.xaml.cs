@@ -527,6 +527,7 @@ namespace IxvoVel.Views
                 Settings.TempPassword = data.TempPassword;            
             }
             catch (Exception ex) {
+                new StudentLoginViewModel().Logout();
                 await DisplayAlert(AppResources.lblInformation, ex.Message, "OK");
 
             }
