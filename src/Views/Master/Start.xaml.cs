@@ -59,6 +59,8 @@ namespace IxvoVel.Views.Master
 			protected override async void OnAppearing ()
 			{
 				base.OnAppearing ();
+				activity.IsRunning = true;
+				activity.IsVisible = true;
 
 				var vm = new ViewModels.StudentLoginViewModel();
 

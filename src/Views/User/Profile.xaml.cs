@@ -353,7 +353,8 @@ namespace IxvoVel.Views.User
 
         async void Picker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (_userTapped) return;
+            // While another handler runs, the picker goes back to the stored language.
+            if (_userTapped) { picker.SelectedIndex = Settings.Language == "en" ? 1 : 0; return; }
             _userTapped = true;
 
             activity.IsRunning = true;
