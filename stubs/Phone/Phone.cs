@@ -208,7 +208,7 @@ namespace IxvoVel.Phone
         }
 
         /// <summary>
-        /// Waits until the app settles: no running activity indicator on screen, no request,
+        /// Waits until the app settles: no running activity indicator or event handler, no request,
         /// no wait of the app's and no animation running, and no UI work for a moment; at most
         /// 20 seconds.
         /// </summary>

@@ -24,11 +24,16 @@ namespace IxvoVel.Phone
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly Thread thread;
         int pending;
+        int operations;
 
         public event Action AfterEach;
         public event Action<Exception> Failed;
         public DateTime LastRun { get; private set; } = DateTime.UtcNow;
-        public bool Idle => pending == 0;
+        /// <summary>
+        /// No action waits in the queue and no async void method of the app (an event handler
+        /// such as OnAppearing) is still running: those tell their start and end to this context.
+        /// </summary>
+        public bool Idle => pending == 0 && operations == 0;
         public bool IsCurrent => Thread.CurrentThread == thread;
 
         public UiThread()
@@ -59,6 +64,10 @@ namespace IxvoVel.Phone
             Interlocked.Increment(ref pending);
             queue.Add(() => d(state));
         }
+
+        public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });
 
